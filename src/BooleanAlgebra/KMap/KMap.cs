@@ -476,7 +476,7 @@ namespace BooleanAlgebra.KMap
         /// First pushes negations inward and removes them, then expands to sum of products with the
         /// rule set until no rule applies.
         /// </summary>
-        public void Load(Root op)
+        public void Load(Operator op)
         {
 
             Operator test = op.Copy();

@@ -29,7 +29,7 @@ namespace BooleanAlgebra.LogicGate
         /// <summary>
         /// Works on a copy, so the caller's tree is not changed by the parenthesis removal.
         /// </summary>
-        public void Load(Root root)
+        public void Load(Operator root)
         {
             Operator op = root.Copy();
             Solver.RemoveUnneededParentheses(op);
