@@ -498,7 +498,7 @@ namespace Boolean_Algebra.Pages
         /// </summary>
         protected override async Task OnAfterRenderAsync(bool firstRun)
         {
-            await JsRuntime.InvokeAsync<object>("JsFunc.BooleanAlgebraPageInit");
+            await JsRuntime.InvokeAsync<object>("JsFunc.BooleanAlgebraPageInit", DotNetObjectReference.Create(this));
         }
 
         private static string LatexToInternalFormat(string latex)
