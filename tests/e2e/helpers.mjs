@@ -1,24 +1,13 @@
-// Opens the site (started by tests/run on BASE_URL) in Debian's chromium.
+// Opens the site, which tests/run starts on BASE_URL, in Debian's chromium.
 import { chromium } from 'playwright-core';
 
 export const BASE_URL = process.env.BASE_URL || 'http://127.0.0.1:5080';
 
 let browser;
 
-async function waitForSite() {
-    for (let i = 0; i < 180; i++) {
-        try {
-            if ((await fetch(BASE_URL + '/')).ok) return;
-        } catch { }
-        await new Promise(resolve => setTimeout(resolve, 1000));
-    }
-    throw new Error('the site does not answer on ' + BASE_URL);
-}
-
 // A new page at path; page.errors collects script errors and failed loads.
 export async function openPage(path, contextOptions = {}) {
     if (!browser) {
-        await waitForSite();
         browser = await chromium.launch({
             executablePath: '/usr/bin/chromium',
             headless: true,
