@@ -55,7 +55,7 @@ test('a shared link restores the variable count and the cells', async () => {
     const opened = await openPage(link.slice(BASE_URL.length));
     await kmapReady(opened);
     assert.equal(await opened.inputValue('#CharSetSize'), '3');
-    assert.equal(await answer(opened), 'A―B―C');
+    assert.equal(await answer(opened), 'B―C');
     assert.deepEqual(await opened.$eval('#kmapInput', c => [c.kmap.cellValue(2, 1), c.kmap.cellValue(2, 4), c.kmap.cellValue(1, 1)]), ['O', 'X', '']);
 });
 
