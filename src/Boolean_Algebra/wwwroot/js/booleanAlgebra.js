@@ -15,7 +15,7 @@ window.JsFunc = (function () {
     var mathField = null;
     var dotNetRef = null;
     // The K-map input: the variable count and the cells, keyed "x,y" (1-based), valued "1" or "X".
-    var kmapInput = { n: 4, cells: {} };
+    var kmapInput;
     var kmapLetters = ['A', 'B', 'C', 'D'];
 
     function byId(id) {
@@ -256,7 +256,7 @@ window.JsFunc = (function () {
         var colBits = sorted.length - rowBits;
         var map = {
             rows: 1 << rowBits, cols: 1 << colBits, size: 50, left: 60, top: 50,
-            rects: rects, vars: vars, cellValue: cellValue
+            rects: rects, vars: vars, cellValue: cellValue, hovered: hovered
         };
         canvas.kmap = map;
         canvas.width = map.left + map.cols * map.size + 10;
@@ -313,11 +313,7 @@ window.JsFunc = (function () {
                 if (!m) return;
                 var cell = cellAt(canvas, e);
                 var found = cell ? m.rects.filter(function (rect) { return covers(rect, cell.x, cell.y, m); })[0] : undefined;
-                if (found !== m.hovered) {
-                    m.hovered = found;
-                    drawKMap(canvas, m.vars, m.cellValue, m.rects, found);
-                    canvas.kmap.hovered = found;
-                }
+                if (found !== m.hovered) drawKMap(canvas, m.vars, m.cellValue, m.rects, found);
             });
             canvas.addEventListener('mouseleave', function () {
                 var m = canvas.kmap;
@@ -459,17 +455,18 @@ window.JsFunc = (function () {
         drawGates(byId('logicgateLocation'), result.gateNodes);
     }
 
+    // The variable count in #CharSetSize, kept to 1-4.
+    function readCharSetSize() {
+        var size = byId('CharSetSize');
+        return Math.min(4, Math.max(1, parseInt(size && size.value, 10) || 4));
+    }
+
     function KMapPageInit() {
         var size = byId('CharSetSize');
         var params = new URLSearchParams(location.search);
         var n = parseInt(params.get('vars'), 10);
-        kmapInput = { n: 4, cells: {} };
-        if (n >= 1 && n <= 4) {
-            kmapInput.n = n;
-            if (size) size.value = n;
-        } else if (size) {
-            kmapInput.n = Math.min(4, Math.max(1, parseInt(size.value, 10) || 4));
-        }
+        if (size && n >= 1 && n <= 4) size.value = n;
+        kmapInput = { n: readCharSetSize(), cells: {} };
 
         // The shared cells: one character a cell, row by row: 0 empty, 1 a one, x don't care.
         var cells = params.get('cells') || '';
@@ -501,8 +498,7 @@ window.JsFunc = (function () {
     }
 
     function CharSetSizeChange() {
-        var size = byId('CharSetSize');
-        kmapInput = { n: Math.min(4, Math.max(1, parseInt(size.value, 10) || 4)), cells: {} };
+        kmapInput = { n: readCharSetSize(), cells: {} };
         drawKMapInput();
         solveKMapInput();
     }
