@@ -46,6 +46,8 @@ test('on a phone the keypad edits the editor', async () => {
         userAgent: 'Mozilla/5.0 (iPhone; CPU iPhone OS 17_0 like Mac OS X) AppleWebKit/605.1.15 (KHTML, like Gecko) Mobile/15E148'
     });
     await editorReady(page);
+    // A key that took the focus would let the editor close the bracket that '(' opened, so ')' would open one more.
+    await page.evaluate(() => document.querySelector('#question textarea').addEventListener('blur', () => { window.editorBlurs = true; }));
     const key = async label => page.locator('.mobile-button', { hasText: label }).first().click();
     for (const label of ['A', '+', '(', 'B', ')', '!', 'C']) await key(label);
     assert.equal(await page.evaluate(() => JsFunc.GetQuestion()), 'A+\\left(B\\right)\\overline{C}');
@@ -57,4 +59,5 @@ test('on a phone the keypad edits the editor', async () => {
     await key('→');
     await key('D');
     assert.equal(await page.evaluate(() => JsFunc.GetQuestion()), 'A+\\left(B\\right)\\overline{C}D');
+    assert.equal(await page.evaluate(() => window.editorBlurs), undefined);
 });

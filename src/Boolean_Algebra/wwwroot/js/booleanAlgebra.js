@@ -30,6 +30,11 @@ window.JsFunc = (function () {
 
     /* ---------- Editor ---------- */
 
+    // A keypad key keeps the focus in the editor: a blur would close a bracket that is still open.
+    document.addEventListener('mousedown', function (e) {
+        if (e.target.closest && e.target.closest('.mobile-button')) e.preventDefault();
+    });
+
     function BooleanAlgebraPageInit(ref) {
         dotNetRef = ref;
         var el = byId('question');
