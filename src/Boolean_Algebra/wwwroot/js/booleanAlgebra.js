@@ -35,6 +35,11 @@ window.JsFunc = (function () {
         if (e.target.closest && e.target.closest('.mobile-button')) e.preventDefault();
     });
 
+    function pressGo() {
+        var btn = byId('submit-btn');
+        if (btn) btn.click();
+    }
+
     function BooleanAlgebraPageInit(ref) {
         dotNetRef = ref;
         var el = byId('question');
@@ -43,12 +48,7 @@ window.JsFunc = (function () {
         el.setAttribute('data-editor', 'ready');
 
         mathField = MathQuill.getInterface(2).MathField(el, {
-            handlers: {
-                enter: function () {
-                    var btn = byId('submit-btn');
-                    if (btn) btn.click();
-                }
-            }
+            handlers: { enter: pressGo }
         });
         // '!' puts a bar over the cursor, or over the selection.
         el.addEventListener('keydown', function (e) {
@@ -63,10 +63,7 @@ window.JsFunc = (function () {
         var shared = new URLSearchParams(location.search).get('q');
         if (shared) {
             mathField.latex(shared.replace(/\{/g, '\\overline{').replace(/\*/g, ''));
-            setTimeout(function () {
-                var btn = byId('submit-btn');
-                if (btn) btn.click();
-            }, 0);
+            setTimeout(pressGo, 0);
         }
     }
 
