@@ -1,3 +1,5 @@
+using BooleanAlgebra.Operators;
+using BooleanAlgebra.Operators.Gates;
 using System;
 using Xunit;
 
@@ -19,7 +21,7 @@ namespace BooleanAlgebra.Tests
         [InlineData("{A")]
         public void Parse_UnclosedGroupThrows(string input)
         {
-            Assert.Throws<NullReferenceException>(() => Parser.Parser.Parse(input));
+            Assert.Throws<FormatException>(() => Parser.Parser.Parse(input));
         }
 
         [Fact]
@@ -28,6 +30,33 @@ namespace BooleanAlgebra.Tests
             var terms = Parser.Parser.GetTerms(Parser.Parser.Parse("A*B+{C+D}+(A)"));
 
             Assert.Equal(new[] { "AB", "{", "{" }, terms.ConvertAll(t => t.ToString()));
+        }
+
+        // The line's letters, read at most ten steps far, so a line that loops still ends.
+        private static string Letters(Operator line)
+        {
+            string res = "";
+            for (Operator op = line.Right; op != null && res.Length < 10; op = op.Right) res += op.GetVar();
+            return res;
+        }
+
+        [Fact]
+        public void Swap_ExchangesNeighbours()
+        {
+            Operator sorted = Parser.Parser.Parse("CBA");
+            new Term(sorted.Right).Sort();
+            Operator swapped = Parser.Parser.Parse("AB");
+            swapped.RightEnd().Swap(swapped.Right);
+
+            Assert.Equal("ABC", Letters(sorted));
+            Assert.Equal("BA", Letters(swapped));
+            Assert.Same(swapped, swapped.Right.Right.Left.Left);
+        }
+
+        [Fact]
+        public void GetMaxSize_LooksIntoEveryBracket()
+        {
+            Assert.Equal(7, Parser.Parser.Parse("(A+B)+(A+B+C+D)").GetMaxSize());
         }
     }
 }

@@ -204,17 +204,16 @@ namespace BooleanAlgebra.Operators
                 Operator o2 = ops2[i];
 
                 // Bracketed and negated operators compare equal on the char alone, so their
-                // contents are checked separately below. Each check overwrites res, so a later
-                // pair's result can replace an earlier one.
+                // contents are checked separately below. A pair that differs keeps res false.
                 if (o1.GetVar() != o2.GetVar())
                 {
                     res = false;
                     break;
                 }
 
-                if (o1 is Parentheses && o2 is Parentheses) res = o1.ParenthesesEquals(o2);
+                if (o1 is Parentheses && o2 is Parentheses) res = res && o1.ParenthesesEquals(o2);
 
-                if (o1 is Not && o2 is Not) res = o1.NotEquals(o2);
+                if (o1 is Not && o2 is Not) res = res && o1.NotEquals(o2);
 
             }
 

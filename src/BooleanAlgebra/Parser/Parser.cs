@@ -38,7 +38,7 @@ namespace BooleanAlgebra.Parser
                 {
                     Operator paran = new Parentheses(); 
                     // The search starts after the '(' so selectCapsulation counts nesting from
-                    // one. Without a matching ')' it returns null.
+                    // one. Without a matching ')' it throws a FormatException.
                     char[] str = selectCapsulation(CopyOfRange(charArray, (i + 1), charArray.Length), '(', ')');
                     paran.SetChild(Parse(str));
                     // Str is one longer than the bracket contents because of CopyOfRange's extra
@@ -162,8 +162,8 @@ namespace BooleanAlgebra.Parser
                 }
             }
 
-            // Null means the closing character never balanced the opening one.
-            return null;
+            // The closing character never balanced the opening one.
+            throw new FormatException("Missing '" + end + "'");
         }    
                         
         /// <summary>

@@ -538,7 +538,7 @@ namespace BooleanAlgebra.Parser
                                             if (t2Variable == null && t3Variable != null)
                                             {
                                                 t3Variable.Delete();
-                                                Operator t2NextVariable = q3.Contains(tempQ1AllVariables[1]);
+                                                Operator t2NextVariable = q2.Contains(tempQ1AllVariables[1]);
                                                 if (t2NextVariable != null)
                                                 {
                                                     t2NextVariable.Delete();

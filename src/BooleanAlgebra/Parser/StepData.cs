@@ -97,7 +97,7 @@ namespace BooleanAlgebra.Parser
             if (Format == null)
             {
                 if (UUID != null)
-                    return "<span class=>" + GetFrontText() + "</span><span><span class='step-head " + UUID + "_event'>" + code + "<span></span>";
+                    return "<span class=>" + GetFrontText() + "</span><span><span class='step-head " + UUID + "_event'>" + code + "</span></span>";
 
                 return "<span>" + GetFrontText() + "</span><span>" + code + "</span>";
             }

@@ -87,13 +87,25 @@ namespace BooleanAlgebra.Operators.Gates
             Operator rightOp = op.Right;
             Operator leftOp = op.Left;
 
+            // Neighbours take each other's place, so neither may be linked to itself.
+            if (rightSelf == op)
+            {
+                rightSelf = this;
+                leftOp = op;
+            }
+            if (rightOp == this)
+            {
+                rightOp = op;
+                leftSelf = this;
+            }
+
             // This assumes both nodes have a left neighbour. A line's first node always has its
             // Root on the left.
             leftSelf.Right = op;
             op.Left = leftSelf;
             op.Right = rightSelf;
 
-            if (this.Right != null)
+            if (rightSelf != null)
                 rightSelf.Left = op;
 
             if (rightOp != null)

@@ -51,8 +51,8 @@ namespace BooleanAlgebra.Operators.Gates
 
                 current = current.Right;
 
-                if (current.GetChild() != null)
-                    current = current.GetChild();
+                if (current.GetChild() != null && current.GetChild().GetMaxSize() > size)
+                    size = current.GetChild().GetMaxSize();
             }
             return size;
         }
