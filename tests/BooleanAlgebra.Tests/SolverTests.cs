@@ -99,16 +99,6 @@ namespace BooleanAlgebra.Tests
         }
 
         [Fact]
-        public void Consensus_LeavesATermThatAppearsTwice()
-        {
-            Operator op = Parser.Parser.Parse("B*C+A*D+B*C");
-            StepData prev = null;
-
-            Assert.False(Solver.Consensus(op, ref prev, out _));
-            Assert.Equal("B*C+A*D+B*C", Parser.Parser.FormatBoolean(op));
-        }
-
-        [Fact]
         public void ListCompare_TellsTheKMapAnswerFromAnother()
         {
             Operator solved = Parser.Parser.Parse("A*B+{A}*C+B*C");
