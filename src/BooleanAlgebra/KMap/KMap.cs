@@ -88,7 +88,7 @@ namespace BooleanAlgebra.KMap
                     List<Operator> allVars = term.GetAllVariables();
                     foreach (Operator var in allVars)
                     {
-                        if (var as Variable != null && var.GetVar() != '0' && var.GetVar() != '1')
+                        if (var is Variable && var.GetVar() != '0' && var.GetVar() != '1')
                         {
                             chars.Add(var.GetVar());
                         }
@@ -143,28 +143,28 @@ namespace BooleanAlgebra.KMap
 
             foreach (KMapTile tile in tiles)
             {
-                for (int skipUCS2 = 0; skipUCS2 < width; skipUCS2++)
+                for (int widthPower = 0; widthPower < width; widthPower++)
                 {
                     // Widths 1, 2, 4 and so on up to the map width; the check stops once the width
                     // is exceeded.
-                    int currWidth = (int)Math.Pow(2, skipUCS2);
+                    int currWidth = (int)Math.Pow(2, widthPower);
                     if (currWidth > width)
                     {
                         break;
                     }
 
-                    for (int alpha = 0; alpha < height; alpha++)
+                    for (int heightPower = 0; heightPower < height; heightPower++)
                     {
-                        int currHeight = (int)Math.Pow(2, alpha);
+                        int currHeight = (int)Math.Pow(2, heightPower);
                         if (currHeight > height)
                         {
                             break;
                         }
 
-                        Selection sell = new Selection(tile.GetX(), tile.GetY(), (int)currWidth, (int)currHeight, width, height);
-                        if (sell.IsSelecting(tiles))
+                        Selection candidate = new Selection(tile.GetX(), tile.GetY(), currWidth, currHeight, width, height);
+                        if (candidate.IsSelecting(tiles))
                         {
-                            selections.Add(sell);
+                            selections.Add(candidate);
                             continue;
                         }
 
@@ -178,19 +178,19 @@ namespace BooleanAlgebra.KMap
             selections.Sort();
 
             // Remove
-            List<Selection> selectionsTwo = new List<Selection>();
+            List<Selection> dontCareOnly = new List<Selection>();
 
             for (int i = 0; i < selections.Count; i++)
             {
                 Selection selection1 = selections[i];
-                List<KMapTile> tilesss = selection1.ToTiles();
+                List<KMapTile> candidateTiles = selection1.ToTiles();
 
                 List<KMapTile> realTiles = new List<KMapTile>();
                 foreach (KMapTile tile in tiles)
                 {
-                    foreach (KMapTile tileee in tilesss)
+                    foreach (KMapTile candidateTile in candidateTiles)
                     {
-                        if (tile.GetX() == tileee.GetX() && tile.GetY() == tileee.GetY())
+                        if (tile.GetX() == candidateTile.GetX() && tile.GetY() == candidateTile.GetY())
                         {
                             realTiles.Add(tile);
                         }
@@ -201,14 +201,14 @@ namespace BooleanAlgebra.KMap
                 // A group made only of don't-care cells covers no required cell and is dropped.
                 if (realTiles.All(tile => tile.IsDontCare()))
                 {
-                    selectionsTwo.Add(selection1);
+                    dontCareOnly.Add(selection1);
                 }
             }
 
-            selections = selections.Except(selectionsTwo).ToList();
+            selections = selections.Except(dontCareOnly).ToList();
 
             // Rectify
-            List<Selection> selectionThree = new List<Selection>();
+            List<Selection> containedSelections = new List<Selection>();
             for (int i = 0; i < selections.Count; i++)
             {
                 Selection cur = selections[i];
@@ -220,17 +220,17 @@ namespace BooleanAlgebra.KMap
                     // scan, so the list shrinks as it goes.
                     if (cur != curInner && cur.Contains(curInner))
                     {
-                        selectionThree.Add(curInner);
+                        containedSelections.Add(curInner);
                     }
                 }
 
-                selections = selections.Except(selectionThree).ToList();
+                selections = selections.Except(containedSelections).ToList();
             }
 
-            selections = selections.Except(selectionThree).ToList();
+            selections = selections.Except(containedSelections).ToList();
 
             // Rectify again
-            List<Selection> selectionFour = new List<Selection>();
+            List<Selection> redundantSelections = new List<Selection>();
             for (int i = 0; i < selections.Count; i++)
             {
 
@@ -252,16 +252,16 @@ namespace BooleanAlgebra.KMap
 
                     if (!hasSingleSelection)
                     {
-                        selectionFour.Add(selection);
+                        redundantSelections.Add(selection);
                         break;
                     }
                 }
 
-                selections = selections.Except(selectionFour).ToList();
+                selections = selections.Except(redundantSelections).ToList();
             }
 
             // Remove x's
-            selectionFour = new List<Selection>();
+            redundantSelections = new List<Selection>();
             foreach (KMapTile tile in tiles)
             {
                 if (!tile.IsDontCare())
@@ -269,8 +269,8 @@ namespace BooleanAlgebra.KMap
                     continue;
                 }
 
-                List<Selection> ticketsAll = GetAllSelectionsOnTile(tile, selections);
-                foreach (Selection selection in ticketsAll)
+                List<Selection> selectionsOnTile = GetAllSelectionsOnTile(tile, selections);
+                foreach (Selection selection in selectionsOnTile)
                 {
                     // Only single-cell groups on a don't-care cell are removed here; larger groups
                     // that merely touch a don't-care cell stay.
@@ -279,17 +279,17 @@ namespace BooleanAlgebra.KMap
                         continue;
                     }
 
-                    selectionFour.Add(selection);
+                    redundantSelections.Add(selection);
                 }
             }
 
-            selections = selections.Except(selectionFour).ToList();
+            selections = selections.Except(redundantSelections).ToList();
 
             // Drops one group that uses don't-cares per pass if each of its required cells is
             // covered by another group, repeating until none qualify.
             do
             {
-                selectionFour = new List<Selection>();
+                redundantSelections = new List<Selection>();
                 for (int i = 0; i < selections.Count; i++)
                 {
                     Selection selection = selections[i];
@@ -328,15 +328,15 @@ namespace BooleanAlgebra.KMap
 
                         if (allContainsSelection)
                         {
-                            selectionFour.Add(selection);
+                            redundantSelections.Add(selection);
                             break;
                         }
                     }
                 }
 
-                selections = selections.Except(selectionFour).ToList();
+                selections = selections.Except(redundantSelections).ToList();
 
-            } while (selectionFour.Count > 0);
+            } while (redundantSelections.Count > 0);
 
             return selections;
         }
@@ -520,8 +520,8 @@ namespace BooleanAlgebra.KMap
                 foreach (Term term in terms)
                 {
                     // A term lacking some variables expands to one code per filled combination.
-                    List<List<char>> optiCodes = term.ToGrayCode(charSet);
-                    foreach (List<char> code in optiCodes)
+                    List<List<char>> grayCodes = term.ToGrayCode(charSet);
+                    foreach (List<char> code in grayCodes)
                     {
 
                         Dictionary<char, int> dic = new Dictionary<char, int>();

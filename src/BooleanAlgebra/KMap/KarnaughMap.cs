@@ -6,7 +6,7 @@ using BooleanAlgebra.Parser;
 
 namespace BooleanAlgebra.KMap
 {
-    [SerializableAttribute]
+    [Serializable]
     public class Selection: IComparable
     {
         private int KMapWidth;
@@ -38,12 +38,12 @@ namespace BooleanAlgebra.KMap
         /// </summary>
         public bool IsSelecting(List<KMapTile> tiles)
         {
-            for (int heightOffset = 0; heightOffset < this.width; heightOffset++)
+            for (int xOffset = 0; xOffset < this.width; xOffset++)
             {
-                for (int widthOffset = 0; widthOffset < this.height; widthOffset++)
+                for (int yOffset = 0; yOffset < this.height; yOffset++)
                 {
-                    int desX = heightOffset + this.x;
-                    int desY = widthOffset + this.y;
+                    int desX = xOffset + this.x;
+                    int desY = yOffset + this.y;
                     if (desX > this.KMapWidth)
                     {
                         desX -= this.KMapWidth;
@@ -52,16 +52,16 @@ namespace BooleanAlgebra.KMap
                     {
                         desY -= this.KMapHeight;
                     }
-                    bool isolated = false;
+                    bool found = false;
                     foreach (KMapTile tile in tiles)
                     {
                         if (tile.Equals(desX, desY))
                         {
-                            isolated = true;
+                            found = true;
                             break;
                         }
                     }
-                    if (!isolated)
+                    if (!found)
                     {
                         return false;
                     }
@@ -78,14 +78,12 @@ namespace BooleanAlgebra.KMap
 
             if (this.cacheTiles.Count == 0)
             {
-                // heightOffset walks the width and widthOffset walks the height; the names are
-                // swapped but the loops still cover width by height cells.
-                for (int heightOffset = 0; heightOffset < this.width; heightOffset++)
+                for (int xOffset = 0; xOffset < this.width; xOffset++)
                 {
-                    for (int widthOffset = 0; widthOffset < this.height; widthOffset++)
+                    for (int yOffset = 0; yOffset < this.height; yOffset++)
                     {
-                        int desX = heightOffset + this.x;
-                        int desY = widthOffset + this.y;
+                        int desX = xOffset + this.x;
+                        int desY = yOffset + this.y;
                         // Wrapping only subtracts when the coordinate is strictly greater than the
                         // map size, so a coordinate equal to KMapWidth or KMapHeight is kept as
                         // is.
@@ -99,12 +97,12 @@ namespace BooleanAlgebra.KMap
                         }
                         // Bits needed to index a column: a width of 4 gives "11", so 2 bits; a
                         // height of 2 gives 1 bit.
-                        var xMutation = Convert.ToString(this.KMapWidth - 1, 2).Length;
-                        var yMutation = Convert.ToString(this.KMapHeight - 1, 2).Length;
+                        var xBits = Convert.ToString(this.KMapWidth - 1, 2).Length;
+                        var yBits = Convert.ToString(this.KMapHeight - 1, 2).Length;
 
                         // Tiles are appended in column-major order, so the first tile is always
                         // the selection's origin corner after wrapping.
-                        cacheTiles.Add(new KMapTile(desX, desY, xMutation, yMutation));
+                        cacheTiles.Add(new KMapTile(desX, desY, xBits, yBits));
                     }
                 }
             }
@@ -124,28 +122,28 @@ namespace BooleanAlgebra.KMap
             // Gray codes.
             charSet.Sort();
 
-            var holder = new List<string>();
+            var grayCodes = new List<string>();
 
             foreach (var kMapTile in ToTiles())
             {
-                holder.Add(kMapTile.ToGrayCode());
+                grayCodes.Add(kMapTile.ToGrayCode());
             }
 
             // Needs at least one tile; an empty selection throws here.
-            var toGray = holder[0].ToCharArray();
+            var sharedBits = grayCodes[0].ToCharArray();
 
 
 
-            foreach (var gray in holder)
+            foreach (var gray in grayCodes)
             {
                 var grayChar = gray.ToCharArray();
                 for (int i = 0; i < grayChar.Length; i++)
                 {
-                    if (toGray[i] != grayChar[i])
+                    if (sharedBits[i] != grayChar[i])
                     {
                         // A position that differs between any two tiles becomes '-' and drops out
                         // of the term.
-                        toGray[i] = '-';
+                        sharedBits[i] = '-';
                     }
                 }
             }
@@ -155,7 +153,7 @@ namespace BooleanAlgebra.KMap
             // throws.
             for (int i = 0; i < charSet.Count; i++)
             {
-                var gray = toGray[i];
+                var gray = sharedBits[i];
                 if (gray == '1')
                 {
                     if (op == null)
@@ -303,12 +301,12 @@ namespace BooleanAlgebra.KMap
             this.KMapWidth = KMapWidth;
         }
 
-        public int getKMapHeight()
+        public int GetKMapHeight()
         {
             return this.KMapHeight;
         }
 
-        public void setKMapHeight(int KMapHeight)
+        public void SetKMapHeight(int KMapHeight)
         {
             this.KMapHeight = KMapHeight;
         }
