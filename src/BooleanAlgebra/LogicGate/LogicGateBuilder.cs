@@ -136,14 +136,14 @@ namespace BooleanAlgebra.LogicGate
         private CircutNode BuildBranch(Operator op)
         {
 
-            if (op as Operators.Gates.Not != null)
+            if (op is Operators.Gates.Not)
             {
                 Not not = new Not();
                 this.nodes.Add(not);
 
                 // The NOT's child is re-split into terms, so a negated sum becomes a NOT over an
                 // OR chain.
-                CircutNode node = this.BuildBranch(Parser.Parser.GetTerms((op as Operators.Gates.Not).GetChild()));
+                CircutNode node = this.BuildBranch(Parser.Parser.GetTerms(op.GetChild()));
                 not.input = node;
 
                 IOutputNode outps = node as IOutputNode;
@@ -154,12 +154,12 @@ namespace BooleanAlgebra.LogicGate
 
                 return not;
             }
-            if (op as Parentheses != null)
+            if (op is Parentheses)
             {
                 // Parentheses add no gate; their content is built in place.
-                return BuildBranch(Parser.Parser.GetTerms((op as Parentheses).GetChild()));
+                return BuildBranch(Parser.Parser.GetTerms(op.GetChild()));
             }
-            if (op as Variable != null)
+            if (op is Variable)
             {
 
                 Input input = new Input();
@@ -167,7 +167,7 @@ namespace BooleanAlgebra.LogicGate
 
                 // Each occurrence of a variable gets its own Input node, so a repeated variable
                 // yields several inputs.
-                string var = (op as Variable).GetVar().ToString();
+                string var = op.GetVar().ToString();
 
                 input.inputVaraible = var;
 

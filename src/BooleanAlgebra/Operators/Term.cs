@@ -383,7 +383,6 @@ namespace BooleanAlgebra.Operators
         public override string ToString()
         {
             String s = "";
-            List<char> chars = new List<char>();
             foreach (Operator opp in GetAllVariables())
             {
                 s += opp.GetVar().ToString();

@@ -1313,7 +1313,7 @@ namespace BooleanAlgebra.Parser
 
                             if (prevStep != null)
                             {
-                                List<Term> resultTerms = Parser.GetTerms(baseOp.GetChild() as Root);
+                                List<Term> resultTerms = Parser.GetTerms(baseOp.GetChild());
                                 foreach (Term t1 in resultTerms)
                                 {
                                     t1.SetAllTags(new Tag(UUID, "A", "2", Tag.EquationSide.Right));
@@ -1398,10 +1398,10 @@ namespace BooleanAlgebra.Parser
                                         Term prevTerm2 =
                                             new Term((prevStep.Op as Root).PathToOperator(t2.GetLeftest().GetPath()));
                                         prevTerm1.SetAllTags(new Tag(UUID, "A", "1", Tag.EquationSide.Left));
-                                        List<Operator> prevVarList2 = prevTerm1.GetAllVariables();
+                                        List<Operator> prevOpsT1 = prevTerm1.GetAllVariables();
                                         List<Operator> prevOpsT2 = prevTerm2.GetAllVariables();
                                         List<Operator> overlap = new List<Operator>();
-                                        foreach (Operator prevOp1 in prevVarList2)
+                                        foreach (Operator prevOp1 in prevOpsT1)
                                         {
                                             Operator prevOp2 = prevTerm2.Contains(prevOp1);
                                             overlap.Add(prevOp2);
@@ -1717,7 +1717,6 @@ namespace BooleanAlgebra.Parser
             step = null;
             List<Operator> lines = Parser.GetLines(op);
             List<Term> terms = new List<Term>();
-            bool didSomething = false;
             foreach (Operator line in lines)
             {
                 terms.AddRange(Parser.GetTerms(line));
@@ -1875,20 +1874,20 @@ namespace BooleanAlgebra.Parser
                                 // Working on copies lets the shared factors be stripped without
                                 // touching the real terms unless the factoring goes ahead.
                                 Term qt2 = new Term(t2.Copy().Right);
-                                List<Operator> bestTermExtracted = new List<Operator>();
+                                List<Operator> commonFactors = new List<Operator>();
 
                                 // Remove Overlap
-                                foreach (Operator bestO in qt1.GetAllVariables())
+                                foreach (Operator t1Factor in qt1.GetAllVariables())
                                 {
                                     // Each shared factor is copied into the common part once and
                                     // removed from both copies. What is left in qt1 and qt2
                                     // becomes the bracket contents.
-                                    Operator worseO = qt2.Contains(bestO);
-                                    if (worseO != null)
+                                    Operator t2Factor = qt2.Contains(t1Factor);
+                                    if (t2Factor != null)
                                     {
-                                        bestTermExtracted.Add(bestO.Copy());
-                                        worseO.Delete();
-                                        bestO.Delete();
+                                        commonFactors.Add(t1Factor.Copy());
+                                        t2Factor.Delete();
+                                        t1Factor.Delete();
                                     }
                                 }
 
@@ -1922,16 +1921,16 @@ namespace BooleanAlgebra.Parser
                                         parentheses.SetChild(combo);
 
                                         Operator endResult = null;
-                                        foreach (Operator bestTermExtractedOp in bestTermExtracted)
+                                        foreach (Operator commonFactor in commonFactors)
                                         {
                                             if (endResult == null)
                                             {
-                                                endResult = bestTermExtractedOp;
+                                                endResult = commonFactor;
                                             }
                                             else
                                             {
                                                 endResult.AddToEnd(new And());
-                                                endResult.AddToEnd(bestTermExtractedOp);
+                                                endResult.AddToEnd(commonFactor);
                                                 
                                             }
                                         }

@@ -225,13 +225,13 @@ namespace BooleanAlgebra.Parser
             {
                 if (tags.Count == 0)
                 {
-                    res += "(" + ToMathjax((selectedOp.GetChild() as Root)) + ")";
+                    res += "(" + ToMathjax(selectedOp.GetChild() as Root) + ")";
                 }
                 else
                 {
                     string add = "";
                     add += "\\class{" + tags.Aggregate("", (a, b) => a.ToString() + b.ToString()) + "}{";
-                    add += "(" + ToMathjax((selectedOp.GetChild() as Root)) + ")";
+                    add += "(" + ToMathjax(selectedOp.GetChild() as Root) + ")";
                     add += "}";
 
                     res += add;
@@ -241,13 +241,13 @@ namespace BooleanAlgebra.Parser
             {
                 if (tags.Count == 0)
                 {
-                    res += "\\overline{" + ToMathjax((selectedOp.GetChild() as Root)) + "}";
+                    res += "\\overline{" + ToMathjax(selectedOp.GetChild() as Root) + "}";
                 }
                 else
                 {
                     string add = "";
                     add += "\\class{" + tags.Aggregate("", (a, b) => a.ToString() + b.ToString()) + "}{";
-                    add += "\\overline{" + ToMathjax((selectedOp.GetChild() as Root)) + "}";
+                    add += "\\overline{" + ToMathjax(selectedOp.GetChild() as Root) + "}";
                     add += "}";
                     res += add;
                 }

@@ -65,18 +65,17 @@ namespace BooleanAlgebra.Operators.Gates
         /// </summary>
         public void AddLine(Operator op)
         {
-            Operator rightCash = this.Right;
-            Operator leftCash = this.Left;
+            Operator oldRight = this.Right;
 
 
             Operator rightEnd = op.RightEnd();
 
             this.Right = op;
             op.Left = this;
-            rightEnd.Right = rightCash;
+            rightEnd.Right = oldRight;
 
-            if (rightCash != null)
-                rightCash.Left = rightEnd;
+            if (oldRight != null)
+                oldRight.Left = rightEnd;
 
         }
 
@@ -223,8 +222,6 @@ namespace BooleanAlgebra.Operators.Gates
 
         public void DeleteLine()
         {
-            Operator leftEnd = this.LeftEnd();
-            Operator rightEnd = this.RightEnd();
             Left.Right = null;
         }
 
