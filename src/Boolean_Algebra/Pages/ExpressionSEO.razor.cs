@@ -506,8 +506,8 @@ namespace Boolean_Algebra.Pages
             // Removing \overline turns \overline{X} into {X}, so braces mark negation from here
             // on. \left( and \right) become bare parentheses. Spaces are dropped and letters are
             // upper-cased.
-            string updated = latex.ToString().Replace(@"\overline", "").Replace(@"\left", "").Replace(@"\right", "").Replace(" ", "").ToUpper();
-            string sb = "";
+            string updated = latex.Replace(@"\overline", "").Replace(@"\left", "").Replace(@"\right", "").Replace(" ", "").ToUpper();
+            string internalString = "";
             // The '-' is only a start marker. It is never a real symbol, because the result holds
             // letters, digits, '+', braces and parentheses.
             char prev = '-';
@@ -519,7 +519,7 @@ namespace Boolean_Algebra.Pages
                 // The first symbol is taken as is, with no operator in front of it.
                 if (Char.IsLetterOrDigit(current) && prev == '-')
                 {
-                    sb += current.ToString();
+                    internalString += current.ToString();
                 }
                 else if ((Char.IsLetterOrDigit(current) && (Char.IsLetterOrDigit(prev) || prev == '}' || prev == ')')) ||
                     ((current == '{' || current == '(') && Char.IsLetterOrDigit(prev)) ||
@@ -527,16 +527,16 @@ namespace Boolean_Algebra.Pages
                 {
                     // Writing things side by side means AND, so '*' is added between neighbouring
                     // operands. For example "{A}B(C)" becomes "{A}*B*(C)" and "AB" becomes "A*B".
-                    sb += "*" + current.ToString(); // add multiplication operator
+                    internalString += "*" + current.ToString(); // add multiplication operator
                 }
                 else
                 {
-                    sb += current.ToString();
+                    internalString += current.ToString();
                 }
                 prev = current;
             }
 
-            return sb;
+            return internalString;
         }
 
         [JSInvokable("SolveLatex")]
@@ -544,10 +544,10 @@ namespace Boolean_Algebra.Pages
         {
             // The parser expects the internal format, which uses braces for NOT and explicit '*'
             // for AND, not raw LaTeX.
-            string latexstring = LatexToInternalFormat(latex.ToString());
-            Operator op = Parser.Parse(latexstring);
+            string internalString = LatexToInternalFormat(latex.ToString());
+            Operator op = Parser.Parse(internalString);
             List<StepData> steps = Solver.Solve(ref op);
-            return latexstring;
+            return internalString;
         }
 
         /// <summary>
@@ -583,12 +583,12 @@ namespace Boolean_Algebra.Pages
 
                 bool mismatch = false;
 
-                string latexstring = LatexToInternalFormat(question.ToString());
+                string internalString = LatexToInternalFormat(question);
 
                 // Only letters count as variables. The constants 0 and 1 pass Char.IsLetter as
                 // false, so they never add a column to the truth table or K-map.
                 HashSet<char> vars = new HashSet<char>();
-                foreach (char chr in latexstring)
+                foreach (char chr in internalString)
                 {
                     if (Char.IsLetter(chr))
                     {
@@ -598,7 +598,7 @@ namespace Boolean_Algebra.Pages
 
                 List<char> varList = vars.ToList();
 
-                Operator op = Parser.Parse(latexstring);
+                Operator op = Parser.Parse(internalString);
 
                 LogicGateBuilder originalBuilder = new LogicGateBuilder();
                 // The original circuit is built before Solve. Solve takes op by ref and can change
@@ -622,16 +622,16 @@ namespace Boolean_Algebra.Pages
                     classes.AddRange(step.GetClasses());
                 });
 
-                List<string[]> tempList = new List<string[]>();
+                List<string[]> mathSteps = new List<string[]>();
                 foreach (StepData step in steps)
                 {
-                    tempList.Add(new[] { step.ToMathjax(), step.FormatHeader() });
+                    mathSteps.Add(new[] { step.ToMathjax(), step.FormatHeader() });
                 }
 
-                List<string[]> POStempList = new List<string[]>();
+                List<string[]> posMathSteps = new List<string[]>();
                 foreach (StepData step in POSSteps)
                 {
-                    POStempList.Add(new[] { step.ToMathjax(), step.FormatHeader() });
+                    posMathSteps.Add(new[] { step.ToMathjax(), step.FormatHeader() });
                 }
 
                 TruthTable table = new TruthTable(op, varList);
@@ -646,7 +646,7 @@ namespace Boolean_Algebra.Pages
                 {
                     KMap kMap = new KMap(varList);
                     // need to intialize inside because it somehow chagnes steps for the canvas operator
-                    Operator op2 = Parser.Parse(latexstring);
+                    Operator op2 = Parser.Parse(internalString);
                     kMap.Load(op2);
                     List<Selection> selections = kMap.Solve();
                     selections = kMap.OptimizeSelections(selections);
@@ -667,14 +667,14 @@ namespace Boolean_Algebra.Pages
 
                 ((IJSInProcessRuntime)JsRuntime).Invoke<String>("JsFunc.RenderLatexList", new List<dynamic>()
                 {
-                tempList, classes,
+                mathSteps, classes,
                 table.ToHtml(),
                 rectangleSelection,
                 varList,
                 mismatch,
                 originalBuilder.nodes,
                 logicGateBuilder.nodes,
-                POStempList
+                posMathSteps
                 });
             }
             catch (Exception e)

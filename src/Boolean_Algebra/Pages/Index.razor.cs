@@ -19,7 +19,7 @@ namespace Boolean_Algebra.Pages
     public class Index : ComponentBase
     {
         /// <summary>
-        /// Declared in the component but not read or written by any method shown here.
+        /// Declared but never read or written.
         /// </summary>
         private List<StepData> renderSteps;
         private int helpIndex;
@@ -503,7 +503,7 @@ namespace Boolean_Algebra.Pages
         private static string LatexToInternalFormat(string latex)
         {
             // Remove pointless tags
-            string externalString = latex.ToString()
+            string externalString = latex
                 .Replace(@"\overline", "")
                 .Replace(@"\left", "")
                 .Replace(@"\right", "")
@@ -607,7 +607,7 @@ namespace Boolean_Algebra.Pages
 
                 // This conversion is the only place LaTeX syntax is handled. Everything after it
                 // works on the internal format.
-                string internalString = LatexToInternalFormat(question.ToString());
+                string internalString = LatexToInternalFormat(question);
 
                 // Get variables used in equation by noting any letter used
                 HashSet<char> varsHash = new HashSet<char>();

@@ -278,7 +278,7 @@ namespace Boolean_Algebra.Pages
             // Removing "\left" and "\right" leaves bare parentheses. Spaces are dropped and the
             // text is upper-cased, so the parser sees only characters, braces, parentheses and
             // operators.
-            var question = latex.ToString().Replace(@"\overline", "").Replace(@"\left", "").Replace(@"\right", "").Replace(" ", "").ToUpper();
+            var question = latex.Replace(@"\overline", "").Replace(@"\left", "").Replace(@"\right", "").Replace(" ", "").ToUpper();
 
             string formattedQuestion = "";
             // '-' is a sentinel meaning "no previous character", so the first operand is added
@@ -416,12 +416,12 @@ namespace Boolean_Algebra.Pages
         void HelpInc()
         {
             helpIndex = helpIndex + 1;
-            msg = HelpMessages[mod((int)helpIndex, HelpMessages.Length)];
+            msg = HelpMessages[mod(helpIndex, HelpMessages.Length)];
         }
         void HelpDec()
         {
             helpIndex = helpIndex - 1;
-            msg = HelpMessages[mod((int)helpIndex, HelpMessages.Length)];
+            msg = HelpMessages[mod(helpIndex, HelpMessages.Length)];
         }
         private List<StepData> renderSteps;
         private int helpIndex = 0;
@@ -444,7 +444,7 @@ namespace Boolean_Algebra.Pages
                 // Variables are taken after conversion, so they are upper-case letters. Their
                 // order is the HashSet's enumeration order, and that order is passed to both
                 // TruthTable and KMap.
-                var inputQuestion = LatexToInternalFormat(question.ToString());
+                var inputQuestion = LatexToInternalFormat(question);
 
                 //- Get all of the unique characters from the string
                 HashSet<char> charSet = new HashSet<char>();

@@ -181,7 +181,7 @@ namespace Boolean_Algebra.Pages
             // Strips LaTeX decorations and upper-cases the text, so "\overline{a}b" becomes
             // "{A}B". Braces stay as the internal 'not' marker, the inverse of the "{" to
             // "\overline{" rewrite used for output.
-            var nLatex = latex.ToString().Replace("\\overline", "").Replace("\\left", "").Replace("\\right", "").Replace(" ", "").ToUpper();
+            var nLatex = latex.Replace("\\overline", "").Replace("\\left", "").Replace("\\right", "").Replace(" ", "").ToUpper();
 
             var result = "";
 
@@ -223,11 +223,11 @@ namespace Boolean_Algebra.Pages
         public string SolveLatex(object latex)
         {
             // The solver's steps are computed but only the normalised text is returned.
-            var nLatex = LatexToInternalFormat(latex.ToString());
-            var parsedLatex = BooleanAlgebra.Parser.Parser.Parse(nLatex);
+            var internalString = LatexToInternalFormat(latex.ToString());
+            var parsedLatex = BooleanAlgebra.Parser.Parser.Parse(internalString);
             List<BooleanAlgebra.Parser.StepData> steps = Solver.Solve(ref parsedLatex);
 
-            return nLatex;
+            return internalString;
         }
 
         [JSInvokable]
@@ -296,15 +296,15 @@ namespace Boolean_Algebra.Pages
         {
             try
             {
-                string nLatex = ((IJSInProcessRuntime)JsRuntime).Invoke<string>("JsFunc.GetQuestion");
+                string question = ((IJSInProcessRuntime)JsRuntime).Invoke<string>("JsFunc.GetQuestion");
 
                 // An empty question renders nothing and leaves the previous output in place.
-                if (nLatex == "")
+                if (question == "")
                     return;
 
                 bool modSolutionWrong = false;
 
-                nLatex = LatexToInternalFormat(nLatex.ToString());
+                question = LatexToInternalFormat(question);
 
                
 
@@ -312,7 +312,7 @@ namespace Boolean_Algebra.Pages
                 // truth table and K-map columns follow that order.
                 HashSet<char> vars = new HashSet<char>();
 
-                foreach (char c in nLatex)
+                foreach (char c in question)
                     if (char.IsLetter(c))
                         vars.Add(c);
 
@@ -320,16 +320,16 @@ namespace Boolean_Algebra.Pages
                 List<char> charSet = vars.ToList();
 
 
-                var parsed = Parser.Parse(nLatex);
+                var parsed = Parser.Parse(question);
                 List<StepData> data = Solver.Solve(ref parsed);
 
                 List<string> classesData = new List<string>();
                 foreach (var step in data)
                     classesData.AddRange(step.GetClasses());
 
-                List<string[]> ml = new List<string[]>();
+                List<string[]> mathSteps = new List<string[]>();
                 foreach (var step in data)
-                    ml.Add(new [] { step.ToMathjax(), step.FormatHeader() });
+                    mathSteps.Add(new [] { step.ToMathjax(), step.FormatHeader() });
 
 
                 var truthTable = new TruthTable((Root)parsed, charSet);
@@ -341,7 +341,7 @@ namespace Boolean_Algebra.Pages
                 if(charSet.Count <= 4)
                 {
                     KMap kMap = new KMap(charSet);
-                    var parsedLatex = BooleanAlgebra.Parser.Parser.Parse(nLatex);
+                    var parsedLatex = BooleanAlgebra.Parser.Parser.Parse(question);
                     kMap.Load((Root)parsedLatex);
                     var selections = kMap.Solve();
 
@@ -361,7 +361,7 @@ namespace Boolean_Algebra.Pages
 
                 // The order of this list is the order the JavaScript renderer receives its
                 // arguments in.
-                var obj = new List<object>() { ml, classesData, truthTable.ToHtml(), rects, charSet, modSolutionWrong };
+                var obj = new List<object>() { mathSteps, classesData, truthTable.ToHtml(), rects, charSet, modSolutionWrong };
                 ((IJSInProcessRuntime)JsRuntime).Invoke<string>("JsFunc.RenderLatexList", obj);
             }
             catch (Exception ex)
